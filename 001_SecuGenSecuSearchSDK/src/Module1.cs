@@ -146,13 +146,13 @@ namespace SecuGen.SecuSearchSDK
         }
 
         /// <summary>
-        /// Finalization is suppressed first so the runtime does not run Finalize again after this
-        /// explicit call.
+        /// Finalization is suppressed first so the runtime does not run the finalizer again after
+        /// this explicit release.
         /// </summary>
         public void __dtor()
         {
             System.GC.SuppressFinalize(this);
-            Finalize();
+            ReleaseLibrary();
         }
     }
 }

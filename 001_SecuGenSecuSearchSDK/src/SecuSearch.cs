@@ -20,10 +20,15 @@ namespace SecuGen.SecuSearchSDK
             }
         }
 
+        ~SecuSearch()
+        {
+            ReleaseLibrary();
+        }
+
         /// <summary>
         /// Releases the engine's library, when it was loaded.
         /// </summary>
-        protected void Finalize()
+        void ReleaseLibrary()
         {
             if (m_hLib != IntPtr.Zero)
             {
