@@ -54,7 +54,7 @@ public class MatchPageTests : IClassFixture<PageServer>
 
         Assert.StartsWith("*********Two templates match", Post(first, again));
         Assert.StartsWith("******** Two templates don't match", Post(first, other));
-        Assert.StartsWith("******** Two templates don't match", Post("", first));
+        Assert.StartsWith("MatchIsoTemplate Error103", Post("", first));
     }
 
     static string Post(string min1, string min2)

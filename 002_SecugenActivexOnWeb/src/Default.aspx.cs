@@ -50,8 +50,12 @@ namespace SecugenActivexOnWeb
 			SgTextToByte(Text2, ichartemp2, out bytesCount2);
 
             bool matched = false;
-            manager.MatchIsoTemplate(ichartemp1, 0, ichartemp2, 0, SGFPMSecurityLevel.NORMAL, ref matched);
-            if (matched)
+            Int32 error = manager.MatchIsoTemplate(ichartemp1, 0, ichartemp2, 0, SGFPMSecurityLevel.NORMAL, ref matched);
+            if ((Int32) SGFPMError.ERROR_NONE != error)
+            {
+                Response.Write("MatchIsoTemplate Error" + error);
+            }
+            else if (matched)
             {
                 Response.Write("*********Two templates match ************.");
             }
