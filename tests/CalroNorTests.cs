@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Text;
+using CalroNor;
 using Xunit;
 
 public class CalroNorTests
@@ -33,6 +34,32 @@ public class CalroNorTests
     public void CaptureWithoutFingerFails(string caption, string answer)
     {
         Assert.Equal(answer, Scanner.Run(caption, null, "7")[1]);
+    }
+
+    [Theory]
+    [InlineData(Scanner.SecuGen)]
+    [InlineData(Scanner.Mfs100)]
+    [InlineData(Scanner.Nitgen)]
+    public void FailedCaptureLeavesNoEarlierTemplateAndNextCaptureWorks(string caption)
+    {
+        // In this process, as a page keeps the control: the stand-ins read these at each call.
+        Directory.CreateDirectory("C:\\\\Temp\\\\");
+        File.WriteAllText("usb.txt", "USB\\VID_1162&PID_0320\\5&2F7B\t" + caption + "\n");
+        Environment.SetEnvironmentVariable("USB_DEVICES", Path.GetFullPath("usb.txt"));
+        Environment.SetEnvironmentVariable("FINGER_IMAGE", Path.GetFullPath("finger.pgm"));
+        File.WriteAllBytes("finger.pgm", Scanner.Rings(150, 170, 10));
+        IAxTest control = new CalroNorCls();
+        control.OpenDevice();
+        control.CaptureFingerPrint("7");
+        string template = control.CaptureTemplate("7");
+
+        File.Delete("finger.pgm");
+        control.CaptureFingerPrint("7");
+        Assert.NotEqual(template, control.CaptureTemplate("7"));
+
+        File.WriteAllBytes("finger.pgm", Scanner.Rings(150, 170, 10));
+        Assert.StartsWith("/9j/", control.CaptureFingerPrint("7"));
+        Assert.Equal(template, control.CaptureTemplate("7"));
     }
 
     [Fact]

@@ -84,7 +84,7 @@ namespace CalroNor
 
                 if (m_FPM.NumberOfDevice == 0)
                 {
-                    retValue = "No Device Found";
+                    return "No Device Found";
                 }
 
                 int devIndx = 0;
@@ -272,6 +272,8 @@ namespace CalroNor
                 // bytes. GetDeviceInfo replaces the size with the device's values.
                 byte[] FPImageBuffer = new byte[m_ImageWidth * m_ImageHeight];
                 int quality = 0;
+                // A failed capture must not leave the last finger's template behind.
+                Array.Clear(m_RegMin1, 0, m_RegMin1.Length);
                 Result = m_FPM.GetImage(FPImageBuffer);
                 m_FPM.GetImageQuality(m_ImageWidth, m_ImageHeight, FPImageBuffer, ref quality);
                 if (Result == (int)SGFPMError.ERROR_NONE)
@@ -338,6 +340,7 @@ namespace CalroNor
 
                     }
                 }
+                bitmap.Dispose();
             }
             catch (Exception ex)
             {
@@ -500,7 +503,7 @@ namespace CalroNor
             }
             catch (Exception ex)
             {
-                retValue = DisplayErrorMsg("Device Open Failed! - ", ret);
+                retValue = "Device Open Failed! - " + ex.Message;
             }
 
             return retValue;
@@ -520,7 +523,8 @@ namespace CalroNor
             NBioAPI.Type.FIR_PURPOSE ePurpose = NBioAPI.Type.FIR_PURPOSE.VERIFY;
 
             // AuditData receives the raw captured image, which NBioBSPToImage converts further
-            // down.
+            // down. A failed capture must not leave the last finger's template behind.
+            FIRBytes = null;
             m_NBioAPI.Capture(ePurpose, out NewFIR, NBioAPI.Type.TIMEOUT.DEFAULT, AuditData, m_WinOption);
 
             NBioAPI.Type.MINCONV_DATA_TYPE ePort = NBioAPI.Type.MINCONV_DATA_TYPE.USER;
@@ -537,7 +541,7 @@ namespace CalroNor
             if (ret == NBioAPI.Error.NONE)
             {
                 // Each pass overwrites FIRBytes, so only the last sample of the last finger is
-                // kept. If the export fails, FIRBytes keeps the template from an earlier capture.
+                // kept. If the capture or the export fails, FIRBytes stays null.
                 for (int i = 0; i < DataExport.FingerNum; i++)
                 {
                     for (int j = 0; j < DataExport.SamplesPerFinger; j++)
@@ -592,6 +596,7 @@ namespace CalroNor
 
                     }
                 }
+                m_bmp.Dispose();
                   
 
 
@@ -656,6 +661,7 @@ namespace CalroNor
                 wd = NativeMethods.MFS100GetWidth();
                 // One byte per pixel, ht * wd in total, zeroed so a frame read before any capture
                 // is black.
+                Marshal.FreeHGlobal(FinalFrame);
                 FinalFrame = Marshal.AllocHGlobal(ht * wd);
                 int i;
                 for (i = 0; i < ht * wd; i++)
@@ -692,10 +698,10 @@ namespace CalroNor
                 {
                     IntPtr CopyHashPtr = Marshal.AllocHGlobal(7);
                     int initRetVal = NativeMethods.MFS100Init(CopyHashPtr);
+                    Marshal.FreeHGlobal(CopyHashPtr);
                     if (initRetVal == 0)
                     {
                         CurrentStatus = ScanStatus.Opened;
-                        Marshal.FreeHGlobal(CopyHashPtr);
                         result = "Device Successfully Initialized. . .";
                     }
                     else
@@ -755,8 +761,8 @@ namespace CalroNor
                 }
                 
                 // Extracts the template from the frame held in FinalFrame, so a capture must come
-                // first. If extraction fails no file is written, and the read below throws
-                // FileNotFoundException.
+                // first. If extraction fails no file is written, and the extraction's error text is
+                // returned.
                 ISOTemplateMantra(imageFilePathISO);
                 byte[] ISOtemplate = SaveBinaryDataMantra(imageFilePathISO);
 
@@ -799,6 +805,9 @@ namespace CalroNor
                         // A previous capture leaves StopButtonClick true. It must be cleared here
                         // or the frame loop would not run.
                         StopButtonClick = false;
+                        // A capture that gets no frame must not leave the last finger to extract a
+                        // template from.
+                        Marshal.Copy(new byte[wd * ht], 0, FinalFrame, wd * ht);
                         result9 = ImageCallbackMantra(UserId);
                     }
                     else
@@ -829,7 +838,8 @@ namespace CalroNor
             try
             {
                 // Repeats frame grabs until one passes the quality gate, which sets
-                // StopButtonClick. A failed GetFrame returns at once with its code.
+                // StopButtonClick. A failed GetFrame stops the scan and returns at once with its
+                // code.
                 while (!StopButtonClick)
                 {
                     if (!isRunning)
@@ -842,6 +852,8 @@ namespace CalroNor
                         if (ret != 0 )
                         {
                             result7 = "Get Frame not Successful ret = " + ret.ToString();
+                            NativeMethods.MFS100StopXcan();
+                            CurrentStatus = ScanStatus.Opened;
                             isRunning = false;
                             return result7;
                         }
@@ -866,6 +878,10 @@ namespace CalroNor
                                     CurrentStatus = ScanStatus.Stopped;
                                     result7 = "Fingerprint Captured Successfully. . .";
                                 }
+                                else
+                                {
+                                    CurrentStatus = ScanStatus.Opened;
+                                }
 
                                 ISOTemplate = Marshal.AllocHGlobal(1566);
 
@@ -881,6 +897,7 @@ namespace CalroNor
                                 {
                                     result7 = NativeMethods.PrintErrorMsg(ISOTemplateRet);
                                 }
+                                Marshal.FreeHGlobal(ISOTemplate);
                             }
                         }
                         // COPY FINAL FRAME POINTER TO "rawdata"
@@ -939,7 +956,7 @@ namespace CalroNor
 
         /// <summary>
         /// Writes the extracted template to imageFilePath only when extraction returns 0. Otherwise
-        /// the error text is produced and not returned.
+        /// it throws with the error text.
         /// </summary>
         private void ISOTemplateMantra(string imageFilePath)
         {
@@ -955,10 +972,12 @@ namespace CalroNor
 
 
                 Marshal.Copy(ISOTemplate, arrISOTemplate, 0, iso_template_sizeRef);
+                Marshal.FreeHGlobal(ISOTemplate);
                 File.WriteAllBytes(imageFilePath, arrISOTemplate);
             } else
             {
-                NativeMethods.PrintErrorMsg(VarRet);
+                Marshal.FreeHGlobal(ISOTemplate);
+                throw new Exception(NativeMethods.PrintErrorMsg(VarRet));
             }
         }
 
@@ -996,7 +1015,8 @@ namespace CalroNor
 
         /// <summary>
         /// Enumerates USB devices through WMI and opens the first supported scanner path for each
-        /// matching caption. Exceptions are swallowed, so "" comes back when nothing matched.
+        /// matching caption. "" comes back when nothing matched, and an exception's message when one
+        /// is thrown.
         /// </summary>
         public string OpenDevice()
         {
@@ -1065,7 +1085,9 @@ namespace CalroNor
 
             }
             catch (Exception ex)
-            { }
+            {
+                result = ex.Message;
+            }
 
 
 
