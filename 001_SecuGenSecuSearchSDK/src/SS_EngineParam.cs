@@ -1,6 +1,4 @@
 using System;
-using Microsoft.VisualC;
-using SecuGen.SecuSearchSDK;
 
 namespace SecuGen.SecuSearchSDK
 {
@@ -24,7 +22,7 @@ namespace SecuGen.SecuSearchSDK
         public SS_EngineParam()
         {
             CandidateNumber = 30;
-            MemPoolSizeMB = Convert.ToInt32(512);
+            MemPoolSizeMB = 512;
         }
     };
 }

@@ -12,7 +12,7 @@ namespace SecuGen.SecuSearchSDK
         public unsafe SecuSearch()
         {
             IntPtr name = Marshal.StringToHGlobalAnsi("SecuSearchAPI.dll");
-            m_hLib = Module.LoadLibraryA((sbyte*)name);
+            m_hLib = NativeMethods.LoadLibraryA((sbyte*)name);
             Marshal.FreeHGlobal(name);
             if (m_hLib == IntPtr.Zero)
             {
@@ -32,7 +32,7 @@ namespace SecuGen.SecuSearchSDK
         {
             if (m_hLib != IntPtr.Zero)
             {
-                Module.FreeLibrary(m_hLib);
+                NativeMethods.FreeLibrary(m_hLib);
                 m_hLib = IntPtr.Zero;
             }
         }

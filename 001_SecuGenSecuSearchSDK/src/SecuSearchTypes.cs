@@ -74,9 +74,9 @@ namespace SecuGen.SecuSearchSDK
 
         public SS_IDInfo()
         {
-            ID = Convert.ToInt32(0);
-            FingerNumber = Convert.ToByte(0);
-            SampleNumber = Convert.ToByte(0);
+            ID = 0;
+            FingerNumber = 0;
+            SampleNumber = 0;
         }
     }
 
@@ -121,9 +121,8 @@ namespace SecuGen.SecuSearchSDK
         public SS_FIRInfo()
         {
             // The array always holds 20 zeroed entries, whatever FingerCount says.
-            SS_FPInfo[] ar = new SS_FPInfo[20];
-            ar.Initialize();
-            FPInfoArray = ar;
+            FPInfoArray = new SS_FPInfo[20];
+            FPInfoArray.Initialize();
         }
 
         public byte FingerCount;
@@ -134,8 +133,8 @@ namespace SecuGen.SecuSearchSDK
     public partial class SecuSearch
     {
         IntPtr m_hLib;
-        int m_ErrorCode = Convert.ToInt32(0);
-        int m_NumCandList = Convert.ToInt32(0);
+        int m_ErrorCode = 0;
+        int m_NumCandList = 0;
 
         /// <summary>
         /// Returns only the stored code and does not clear it.
@@ -157,7 +156,7 @@ namespace SecuGen.SecuSearchSDK
     }
 }
 
-internal class Module
+internal class NativeMethods
 {
     /// <summary>
     /// Expects a null-terminated ANSI string and returns IntPtr.Zero on failure. SetLastError is
@@ -165,20 +164,20 @@ internal class Module
     /// </summary>
     [SuppressUnmanagedCodeSecurity]
     [DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Ansi, EntryPoint = "LoadLibraryA", ExactSpelling = false, PreserveSig = true, SetLastError = false)]
-    public unsafe static extern IntPtr LoadLibraryA(sbyte* p0);
+    public unsafe static extern IntPtr LoadLibraryA(sbyte* lpLibFileName);
 
     /// <summary>
     /// Returns nonzero on success; pass only a handle obtained from LoadLibraryA.
     /// </summary>
     [SuppressUnmanagedCodeSecurity]
     [DllImport("kernel32.dll", CallingConvention = CallingConvention.StdCall, CharSet = CharSet.Auto, ExactSpelling = false, PreserveSig = true, SetLastError = false)]
-    public static extern int FreeLibrary(IntPtr p0);
+    public static extern int FreeLibrary(IntPtr hLibModule);
 
     [SuppressUnmanagedCodeSecurity]
     [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Auto, EntryPoint = "??3@YAXPAX@Z", ExactSpelling = false, PreserveSig = true, SetLastError = false)]
-    public unsafe static extern void delete(void* p0);
+    public unsafe static extern void delete(void* pointer);
 
     [SuppressUnmanagedCodeSecurity]
     [DllImport("msvcrt.dll", CallingConvention = CallingConvention.Cdecl, CharSet = CharSet.Auto, EntryPoint = "??2@YAPAXI@Z", ExactSpelling = false, PreserveSig = true, SetLastError = false)]
-    public unsafe static extern void* @new(uint p0);
+    public unsafe static extern void* @new(uint size);
 };
