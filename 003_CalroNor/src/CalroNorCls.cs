@@ -121,7 +121,7 @@ namespace CalroNor
             }
             catch (Exception ex)
             {
-                retValue = ex.Message.ToString();
+                retValue = ex.Message;
             }
 
 
@@ -155,7 +155,7 @@ namespace CalroNor
             }
             catch (Exception ex)
             {
-                retValue = ex.Message.ToString();
+                retValue = ex.Message;
             }
 
             return retValue;
@@ -189,7 +189,7 @@ namespace CalroNor
             }
             catch (Exception e)
             {
-                retValue = e.Message.ToString();
+                retValue = e.Message;
 
             }
 
@@ -222,7 +222,7 @@ namespace CalroNor
             catch (Exception ex)
             {
 
-                retValue = ex.Message.ToString();
+                retValue = ex.Message;
             }
 
             return retValue;
@@ -310,8 +310,7 @@ namespace CalroNor
             string base64fingerprint = "";
             try
             {
-                int bias;
-                int value;
+                int gray;
 
                 Bitmap bitmap = new Bitmap(m_ImageWidth, m_ImageHeight);
 
@@ -322,9 +321,8 @@ namespace CalroNor
 
                         // Row-major index. For example, with width 260, pixel (j=5, i=2) is byte 2
                         // * 260 + 5 = 525.
-                        bias = imgData[i * m_ImageWidth + j];
-                        value = bias;
-                        bitmap.SetPixel(j, i, Color.FromArgb(bias, bias, bias));
+                        gray = imgData[i * m_ImageWidth + j];
+                        bitmap.SetPixel(j, i, Color.FromArgb(gray, gray, gray));
                     }
                 }
 
@@ -344,7 +342,7 @@ namespace CalroNor
             }
             catch (Exception ex)
             {
-                base64fingerprint = ex.Message.ToString();
+                base64fingerprint = ex.Message;
             }
             return base64fingerprint;
         }
@@ -463,7 +461,7 @@ namespace CalroNor
             }            
             catch (Exception ex)
             {
-                retValue = ex.Message.ToString();
+                retValue = ex.Message;
             }
 
         
@@ -527,15 +525,14 @@ namespace CalroNor
             FIRBytes = null;
             m_NBioAPI.Capture(ePurpose, out NewFIR, NBioAPI.Type.TIMEOUT.DEFAULT, AuditData, m_WinOption);
 
-            NBioAPI.Type.MINCONV_DATA_TYPE ePort = NBioAPI.Type.MINCONV_DATA_TYPE.USER;
-            ePort = NBioAPI.Type.MINCONV_DATA_TYPE.SAGEM_FPI_PK;
+            NBioAPI.Type.MINCONV_DATA_TYPE eMinConvType = NBioAPI.Type.MINCONV_DATA_TYPE.SAGEM_FPI_PK;
 
 
             NBioAPI.Export.EXPORT_DATA DataExport;
 
             // Converts the captured FIR into the SAGEM_FPI_PK minutiae format. Success is checked
             // against NBioAPI.Error.NONE.
-            uint ret = m_Export.NBioBSPToFDx(NewFIR, out DataExport, ePort);
+            uint ret = m_Export.NBioBSPToFDx(NewFIR, out DataExport, eMinConvType);
 
 
             if (ret == NBioAPI.Error.NONE)
@@ -554,26 +551,26 @@ namespace CalroNor
 
             NBioAPI.Export.EXPORT_AUDIT_DATA ImageDataExport;
 
-            uint ret4 = m_Export.NBioBSPToImage(AuditData, out ImageDataExport);
+            uint imageRet = m_Export.NBioBSPToImage(AuditData, out ImageDataExport);
 
-            if (ret4 == NBioAPI.Error.NONE)
+            if (imageRet == NBioAPI.Error.NONE)
             {
                 int nWidth = (int)ImageDataExport.ImageWidth;
                 int nHeight = (int)ImageDataExport.ImageHeight;
                                 
-                Bitmap m_bmp = new Bitmap(nWidth, nHeight, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+                Bitmap bmp = new Bitmap(nWidth, nHeight, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
 
                 
 
                 // Create image from audit data
-                Rectangle rect = new Rectangle(0, 0, m_bmp.Width, m_bmp.Height);
-                BitmapData bmpData = m_bmp.LockBits(rect, ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
+                Rectangle rect = new Rectangle(0, 0, bmp.Width, bmp.Height);
+                BitmapData bmpData = bmp.LockBits(rect, ImageLockMode.WriteOnly, System.Drawing.Imaging.PixelFormat.Format8bppIndexed);
                 // Copies nWidth * nHeight bytes, one byte per pixel, starting at Scan0.
                 System.Runtime.InteropServices.Marshal.Copy(ImageDataExport.AuditData[0].Image[0].Data, 0, bmpData.Scan0, nWidth * nHeight);
-                m_bmp.UnlockBits(bmpData);
+                bmp.UnlockBits(bmpData);
 
                 // Setup gray color palettes
-                ColorPalette cp = m_bmp.Palette;
+                ColorPalette cp = bmp.Palette;
                 // A new 8bpp indexed bitmap does not come with a gray palette, so 256 gray entries
                 // are written here.
                 for (int i = 0; i < 256; i++)
@@ -583,11 +580,11 @@ namespace CalroNor
 
                 // Palette returns a copy, so the edited palette has to be assigned back to take
                 // effect.
-                m_bmp.Palette = cp;
+                bmp.Palette = cp;
 
                 using (MemoryStream stream = new MemoryStream())
                 {                    
-                    m_bmp.Save(stream, ImageFormat.Jpeg);
+                    bmp.Save(stream, ImageFormat.Jpeg);
                     var result = stream.ToArray();
                     if (result != null)
                     {
@@ -596,7 +593,7 @@ namespace CalroNor
 
                     }
                 }
-                m_bmp.Dispose();
+                bmp.Dispose();
                   
 
 
@@ -663,8 +660,7 @@ namespace CalroNor
                 // is black.
                 Marshal.FreeHGlobal(FinalFrame);
                 FinalFrame = Marshal.AllocHGlobal(ht * wd);
-                int i;
-                for (i = 0; i < ht * wd; i++)
+                for (int i = 0; i < ht * wd; i++)
                 {
                     Marshal.WriteByte(FinalFrame, i, 0);
                 }
@@ -729,17 +725,17 @@ namespace CalroNor
         /// </summary>
         public string CaptureTemplateMantra(string UserId)
         {
-            string result8 = "";
+            string result = "";
             try
             {
-                result8 = saveFingerPrintmantra(UserId);
+                result = saveFingerPrintmantra(UserId);
             }
             catch (Exception ex)
             {
-                result8 = ex.Message;
+                result = ex.Message;
             }
 
-            return result8;
+            return result;
 
         }
 
@@ -789,7 +785,7 @@ namespace CalroNor
 
         public string CaptureFingerPrintMantra(string UserId)
         {
-            string result9 = "";
+            string result = "";
 
             try
             {
@@ -797,8 +793,8 @@ namespace CalroNor
                 // (Stopped).
                 if (CurrentStatus == ScanStatus.Stopped || CurrentStatus == ScanStatus.Opened)
                 {
-                    int initRetVal = NativeMethods.MFS100StartXcan();
-                    if (initRetVal == 0)
+                    int startRetVal = NativeMethods.MFS100StartXcan();
+                    if (startRetVal == 0)
                     {
                         gblCount = 0;
                         CurrentStatus = ScanStatus.Started;
@@ -808,29 +804,29 @@ namespace CalroNor
                         // A capture that gets no frame must not leave the last finger to extract a
                         // template from.
                         Marshal.Copy(new byte[wd * ht], 0, FinalFrame, wd * ht);
-                        result9 = ImageCallbackMantra(UserId);
+                        result = ImageCallbackMantra(UserId);
                     }
                     else
                     {
-                        result9 = "Problem Occurred";
+                        result = "Problem Occurred";
                     }
                 }
                 else
                 {
-                    result9 = "Please open device";
+                    result = "Please open device";
                 }
             }
             catch (System.Exception ex)
             {
-                result9 = ex.Message;
+                result = ex.Message;
             }
 
-            return result9;
+            return result;
         }
 
         public string ImageCallbackMantra(string EnrollId )
         {
-            string result7 = "";
+            string result = "";
             bool isRunning = false;
             BitmapData bitmapData;
 
@@ -851,11 +847,11 @@ namespace CalroNor
                         ret = NativeMethods.MFS100GetFrame(FinalFrame);                        
                         if (ret != 0 )
                         {
-                            result7 = "Get Frame not Successful ret = " + ret.ToString();
+                            result = "Get Frame not Successful ret = " + ret.ToString();
                             NativeMethods.MFS100StopXcan();
                             CurrentStatus = ScanStatus.Opened;
                             isRunning = false;
-                            return result7;
+                            return result;
                         }
                         int quality = 0, ntfiq = 0, nfiq = 0;
                         if (QualityCheck)
@@ -870,13 +866,13 @@ namespace CalroNor
                                 // pass completes.
                                 StopButtonClick = true;
 
-                                int initRetVal = NativeMethods.MFS100StopXcan();
-                                if (initRetVal == 0)
+                                int stopRetVal = NativeMethods.MFS100StopXcan();
+                                if (stopRetVal == 0)
                                 {
                                     // Stopped is reached only when the stop call returns 0. The
                                     // JPEG below is produced only in that state.
                                     CurrentStatus = ScanStatus.Stopped;
-                                    result7 = "Fingerprint Captured Successfully. . .";
+                                    result = "Fingerprint Captured Successfully. . .";
                                 }
                                 else
                                 {
@@ -895,7 +891,7 @@ namespace CalroNor
                                 }
                                 else
                                 {
-                                    result7 = NativeMethods.PrintErrorMsg(ISOTemplateRet);
+                                    result = NativeMethods.PrintErrorMsg(ISOTemplateRet);
                                 }
                                 Marshal.FreeHGlobal(ISOTemplate);
                             }
@@ -922,18 +918,18 @@ namespace CalroNor
                         //ENABLE IMAGE 
                         if (CurrentStatus == ScanStatus.Stopped)
                         {
-                            // The JPEG is produced only when the stop succeeded. Otherwise result7
+                            // The JPEG is produced only when the stop succeeded. Otherwise result
                             // keeps its earlier text.
                             using (MemoryStream stream = new MemoryStream())
                             {
                                     //save bitmap to stream
                                     b.Save(stream, ImageFormat.Jpeg);
                                     
-                                    var result2 = stream.ToArray();
-                                    if (result2 != null)
+                                    var jpegBytes = stream.ToArray();
+                                    if (jpegBytes != null)
                                     {
 
-                                        result7 = System.Convert.ToBase64String(result2, 0, result2.Length);
+                                        result = System.Convert.ToBase64String(jpegBytes, 0, jpegBytes.Length);
 
                                     }
                             }
@@ -946,10 +942,10 @@ namespace CalroNor
             }
             catch (System.Exception ex)
             {
-                result7 = ex.Message;
+                result = ex.Message;
             }
 
-            return result7;
+            return result;
         }
 
 
@@ -963,10 +959,10 @@ namespace CalroNor
             ISOTemplate = Marshal.AllocHGlobal(1566);
 
             int iso_template_sizeRef = 0;
-            int VarRet = NativeMethods.MFS100ExtractISOTemplate(FinalFrame, ISOTemplate, ref iso_template_sizeRef);
+            int ISOTemplateRet = NativeMethods.MFS100ExtractISOTemplate(FinalFrame, ISOTemplate, ref iso_template_sizeRef);
 
             // COPY ISO Template Pointer to BYTE Array
-            if (VarRet == 0)
+            if (ISOTemplateRet == 0)
             {
                 byte[] arrISOTemplate = new byte[iso_template_sizeRef];
 
@@ -977,7 +973,7 @@ namespace CalroNor
             } else
             {
                 Marshal.FreeHGlobal(ISOTemplate);
-                throw new Exception(NativeMethods.PrintErrorMsg(VarRet));
+                throw new Exception(NativeMethods.PrintErrorMsg(ISOTemplateRet));
             }
         }
 
@@ -1032,23 +1028,23 @@ namespace CalroNor
 
                 foreach (ManagementObject mgtObj in objMOCollection)
                 {
-                    string d = ((string)mgtObj.GetPropertyValue("Dependent"));
-                    const string c = "\"";
+                    string dependent = ((string)mgtObj.GetPropertyValue("Dependent"));
+                    const string quote = "\"";
 
-                    d = d.Replace(c, "");
+                    dependent = dependent.Replace(quote, "");
 
-                    string[] ss = { "=" };
+                    string[] separator = { "=" };
 
-                    var sss = d.Split(ss, StringSplitOptions.None);
+                    var parts = dependent.Split(separator, StringSplitOptions.None);
 
                     // Dependent is an object path of the form Class.DeviceID="...". With quotes
                     // removed, the text after the first "=" is the device ID. An ID that itself
                     // contains "=" is cut at that point.
-                    d = sss[1];
+                    dependent = parts[1];
 
                     // Single quotes are escaped because the ID is placed inside a quoted WQL
                     // string literal.
-                    ObjectQuery objOQuery2 = new ObjectQuery("Select * From Win32_PnPEntity Where DeviceID = '" + d.Replace("'", "\\'") + "'");
+                    ObjectQuery objOQuery2 = new ObjectQuery("Select * From Win32_PnPEntity Where DeviceID = '" + dependent.Replace("'", "\\'") + "'");
                     ManagementObjectSearcher objMOSearcher2 = new ManagementObjectSearcher(objOQuery2);
 
                     ManagementObjectCollection objMOCollection2 = objMOSearcher2.Get();
@@ -1058,7 +1054,6 @@ namespace CalroNor
                     {
 
                         string caption = ((string)mgtObj2.GetPropertyValue("Caption"));
-                        string manufacturer = ((string)mgtObj2.GetPropertyValue("Caption"));
 
                         // The caption selects the vendor path and sets device_Id, which
                         // CaptureFingerPrint and CaptureTemplate route on. If several scanners
