@@ -17,7 +17,7 @@ public class PageServer : IDisposable
 
     public PageServer()
     {
-        string script = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../002_SecugenActivexOnWeb/serve.sh"));
+        string script = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../SecugenActivexOnWeb/serve.sh"));
         ProcessStartInfo start = new ProcessStartInfo("bash", "\"" + script + "\"") { UseShellExecute = false };
         start.EnvironmentVariables["PORT"] = "18461";
         server = Process.Start(start);
